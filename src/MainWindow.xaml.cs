@@ -209,12 +209,12 @@ namespace DBStressVisualizer
             {
                 tf = 0; // "All tasks"
             }
-            // The thread list is rebuilt before TaskFilter is updated, so the INI path reads the
-            // thread count of the previous task.
+            int previous = TaskFilter;
+            // Stored first, so the INI path of the thread list reads the task just chosen.
+            TaskFilter = tf;
             FillThreadsListAndBox(mode == RepMode.REP_SQL || (mode == RepMode.REP_ONE && ViewName.SelectedIndex == 9));
-            if (tf != TaskFilter)
+            if (tf != previous)
             {
-                TaskFilter = tf;
                 Refresh();
             }
         }
