@@ -450,8 +450,8 @@ namespace DBStressVisualizer
         }
 
         /// <summary>
-        /// Plots one value per report, labelled by 1-based report number; thread is not passed on,
-        /// so the value is read by task number.
+        /// Plots one value per report, labelled by 1-based report number; thread 0 reads the value by
+        /// task number, any other thread reads that thread of the task.
         /// </summary>
         private void CmpOne(bool section, int task, string iniName, int thread, string axe, string title)
         {
@@ -463,7 +463,7 @@ namespace DBStressVisualizer
             {
                 ini.setSection(section ? String.Format("Task{0}", task) : "Report");
 
-                list.Add(OneValue(ini, iniName, task, 0, nReport, ref max));
+                list.Add(OneValue(ini, iniName, task, thread, nReport, ref max));
                 nReport++;
             }
 
