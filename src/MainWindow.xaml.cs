@@ -255,7 +255,8 @@ namespace DBStressVisualizer
                 }
                 else
                 {
-                    inis[0].setSection(String.Format("Task{0}", TaskFilter));
+                    // "All tasks" (filter 0) lists the threads of task 1, the task FillOne draws.
+                    inis[0].setSection(String.Format("Task{0}", TaskFilter == 0 ? 1 : TaskFilter));
                     t = inis[0].value("Threads", 0);
                 }
 

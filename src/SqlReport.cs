@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Collections.Generic;
 using System.Windows;
@@ -37,9 +38,9 @@ namespace DBStressVisualizer
                         // Tries the current culture first, then swaps the decimal separator either
                         // way, so "1.5" and "1,5" both parse. If every attempt fails, the row is
                         // dropped.
-                        if (!(double.TryParse(vals[5], out dbtime) && double.TryParse(vals[6], out fetchtime) ||
-                            double.TryParse(vals[5].Replace('.', ','), out dbtime) && (double.TryParse(vals[6].Replace('.', ','), out fetchtime) ||
-                            double.TryParse(vals[5].Replace(',', '.'), out dbtime) && double.TryParse(vals[6].Replace(',', '.'), out fetchtime))))
+                        if (!(double.TryParse(vals[5], NumberStyles.Float, CultureInfo.CurrentCulture, out dbtime) && double.TryParse(vals[6], NumberStyles.Float, CultureInfo.CurrentCulture, out fetchtime) ||
+                            double.TryParse(vals[5].Replace('.', ','), NumberStyles.Float, CultureInfo.CurrentCulture, out dbtime) && double.TryParse(vals[6].Replace('.', ','), NumberStyles.Float, CultureInfo.CurrentCulture, out fetchtime) ||
+                            double.TryParse(vals[5].Replace(',', '.'), NumberStyles.Float, CultureInfo.CurrentCulture, out dbtime) && double.TryParse(vals[6].Replace(',', '.'), NumberStyles.Float, CultureInfo.CurrentCulture, out fetchtime)))
                             continue;
                         // Each accepted row adds two points for its task and thread, one to the
                         // exec series and one to the fetch series, both under the same label.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace DBStressVisualizer
@@ -117,11 +118,11 @@ namespace DBStressVisualizer
                 return def;
             }
             double result = def;
-            if (!double.TryParse(val, out result)) // current culture separator
+            if (!double.TryParse(val, NumberStyles.Float, CultureInfo.CurrentCulture, out result)) // current culture separator
             {
-                if(!double.TryParse(val.Replace(".", ","), out result)) // or try string with , as separator
+                if(!double.TryParse(val.Replace(".", ","), NumberStyles.Float, CultureInfo.CurrentCulture, out result)) // or try string with , as separator
                 {
-                    double.TryParse(val.Replace(",", "."), out result); // or try string with . as separator
+                    double.TryParse(val.Replace(",", "."), NumberStyles.Float, CultureInfo.CurrentCulture, out result); // or try string with . as separator
                 }
             }
             return result;

@@ -32,7 +32,8 @@ namespace DBStressVisualizer.Tests
                 "1\tq\t2\t1\tx\t0.75\t0.5",
                 "2\tq\t1\t1\tx\t2\t1",
                 "one\tq\t1\t2\tx\t9\t9",
-                "1\tq\t1\t2\tx\t1.5\t0.125");
+                "1\tq\t1\t2\tx\t1.5\t0.125",
+                "2\tq\t1\t2\tx\t2,5\t0,5");
 
             Assert.Equal(2, report.nTasks());
             Assert.Equal(2, report.nThreads(1));
@@ -46,9 +47,10 @@ namespace DBStressVisualizer.Tests
             Assert.Equal(2, cnt);
 
             List<KeyValuePair<string, double>> fetch = report.GetList(2, 1, false, out max, out cnt);
-            Assert.Equal(new[] { new KeyValuePair<string, double>("3", 1.0) }, fetch);
+            // A comma decimal in a period-decimal culture is read as a decimal, not a thousands separator.
+            Assert.Equal(new[] { new KeyValuePair<string, double>("3", 1.0), new KeyValuePair<string, double>("5", 0.5) }, fetch);
             Assert.Equal(1.0, max);
-            Assert.Equal(1, cnt);
+            Assert.Equal(2, cnt);
 
             // An unset selector (0) shows the first task and thread.
             Assert.Same(exec, report.GetList(0, 0, true, out max, out cnt));

@@ -27,7 +27,7 @@ namespace DBStressVisualizer.Tests
             WinINI ini = new WinINI();
             Assert.True(Open(ini,
                 "[Report]", "ActiveTasks=2", "SetupTime1=1.5", "SetupTime2=2.25",
-                "[Task1]", "Threads=2", "AvgDuration1=3.5", "AvgDuration2=4",
+                "[Task1]", "Threads=2", "AvgDuration1=3.5", "AvgDuration2=4", "MaxSeconds1=1,5",
                 "[Task2]", "Threads=1", "AvgDuration1=7", "ConnSeconds1=0.5", "SumExec1=5", "SumFetch1=1", "DisconSeconds1=0.25"));
 
             ini.setSection("Report");
@@ -37,6 +37,8 @@ namespace DBStressVisualizer.Tests
             ini.setSection("Task1");
             Assert.Equal(2, ini.value("Threads", 0));
             Assert.Equal(4.0, ini.valueByNo(2, "AvgDuration", 0.0));
+            // A comma decimal in a period-decimal culture is read as a decimal, not a thousands separator.
+            Assert.Equal(1.5, ini.valueByNo(1, "MaxSeconds", 0.0));
 
             ini.setSection("Task2");
             Assert.Equal(1, ini.value("Threads", 0));
