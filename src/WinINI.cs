@@ -139,7 +139,6 @@ namespace DBStressVisualizer
                 using(StreamReader fs = new StreamReader(sFile))
                 {
                     string line;
-                    int lineNo = 0;
                     string sect = "";
 
                     while ((line = fs.ReadLine()) != null)
@@ -167,7 +166,6 @@ namespace DBStressVisualizer
                                 curr[pair[0]] = pair[1];
                             }
                         }
-                        lineNo++;
                     }
                 }
             }
