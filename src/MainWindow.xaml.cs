@@ -516,7 +516,7 @@ namespace DBStressVisualizer
                 case 9: // one thread statistics
                     {
                         // Thread filter 0 or 1 both read thread 1.
-                        int ctt = ThreadFilter > 1 ? ThreadFilter : 1;
+                        int thread = ThreadFilter > 1 ? ThreadFilter : 1;
 
                         mcChart2.Visibility = System.Windows.Visibility.Visible;
                         mcChart.Visibility = System.Windows.Visibility.Collapsed;
@@ -527,13 +527,13 @@ namespace DBStressVisualizer
                         String key = string.Format("Task{0}", TaskFilter == 0 ? 1 : TaskFilter);
                         inis[0].setSection(key);
 
-                        double val = inis[0].valueByNo(ctt, "ConnSeconds", 0.0);
+                        double val = inis[0].valueByNo(thread, "ConnSeconds", 0.0);
                         list.Add(new KeyValuePair<String, Double>("Connection", val));
-                        val = inis[0].valueByNo(ctt, "SumExec", 0.0);
+                        val = inis[0].valueByNo(thread, "SumExec", 0.0);
                         list.Add(new KeyValuePair<String, Double>("Execution", val));
-                        val = inis[0].valueByNo(ctt, "SumFetch", 0.0);
+                        val = inis[0].valueByNo(thread, "SumFetch", 0.0);
                         list.Add(new KeyValuePair<String, Double>("Fetching", val));
-                        val = inis[0].valueByNo(ctt, "DisconSeconds", 0.0);
+                        val = inis[0].valueByNo(thread, "DisconSeconds", 0.0);
                         list.Add(new KeyValuePair<String, Double>("Disconnection", val));
 
                         mcChart2.Title = "Statements Execution Stages Time Distribution";
